@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.IO;
 using FireFormInterfaces;
-using FireFormPDF;
 using FireFormInterfaces.Forms2023;
 using FireFormCode;
 using System.Reflection;
