@@ -36,14 +36,10 @@ namespace FireFormPDF.Forms2023
         /// </summary>
         public List<I_1095_C> ExtractOperableItems(List<object> objects)
         {
-            var type = typeof(I_1095_C);
-            
-            var result = objects
-                .Where(q => type.IsAssignableFrom(q.GetType()))
+            return objects
+                .Where(q => typeof(I_1095_C).IsAssignableFrom(q.GetType()))
                 .Select(q => (I_1095_C) q)
                 .ToList();
-
-            return result;
         }
         
         public Stream PrintToPDF(List<object> forms, PrintParameters parameters)
@@ -62,8 +58,7 @@ namespace FireFormPDF.Forms2023
                 // The as-cast gives null for any I_1095_C implementation other than this concrete
                 // 2023 class.
                 var form1095C = form as FireFormData.Forms2023._1095_C;
-                var data = form1095C.ToFieldData();
-                forms1095CData.Add(data);
+                forms1095CData.Add(form1095C.ToFieldData());
             }
 
             // FromEachRecipient puts copies of one recipient on each page. Any other kind packs
@@ -107,8 +102,7 @@ namespace FireFormPDF.Forms2023
             foreach (var form in operables)
             {
                 var form1095C = form as FireFormData.Forms2023._1095_C;
-                var data = form1095C.ToFieldData();
-                forms1095CData.Add(data);
+                forms1095CData.Add(form1095C.ToFieldData());
             }
 
             var forms1095CDataWithLayout = FillFormsData(forms1095CData, FORMS_PER_PAGE,
@@ -189,8 +183,7 @@ namespace FireFormPDF.Forms2023
                     {
                         // Only defaults whose names end in the slot number are added. Slot 1 also
                         // matches a name ending in "11".
-                        var tempDefaultData = defaultData.Where(q => q.Name.EndsWith(formNo.ToString())).ToList();
-                        tempData.AddRange(tempDefaultData);
+                        tempData.AddRange(defaultData.Where(q => q.Name.EndsWith(formNo.ToString())));
                     }
 
                     if (formNo >= numberOfFormsPerPage)
